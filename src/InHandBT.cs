@@ -38,6 +38,11 @@ namespace BTConnect2
                 return false;
             }
             selectedDevice = dialog.SelectedDevice;
+            if (selectedDevice != null)
+            {
+                deviceList = new List<BluetoothDeviceInfo> { selectedDevice };
+                dvnames = deviceList.Select(d => d.DeviceName).ToList();
+            }
             
             return true;
         }
@@ -93,7 +98,9 @@ namespace BTConnect2
             // as sent.
             m_encoding = Encoding.ASCII;
             m_strm = localClient.GetStream();
-            strmRdr = new StreamReader(m_strm, m_encoding);
+            // A buffer no larger than what Read takes leaves the rest in the socket, where DataAvailable
+            // sees it.
+            strmRdr = new StreamReader(m_strm, m_encoding, true, 128);
             strmWtr = new StreamWriter(m_strm, m_encoding);
 
             
