@@ -10,7 +10,7 @@ namespace BTConnect2.Example
         public static void Main()
         {
             IBTConnect bt = new InHandBT();
-            if (!bt.Discover())
+            if (!bt.Discover() || !bt.IsDiscovered())
             {
                 Console.WriteLine("No device was chosen.");
                 return;
