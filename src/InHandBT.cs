@@ -31,7 +31,7 @@ namespace BTConnect2
 
         public bool Discover()
         {
-            var dialog = new SelectBluetoothDeviceDialog { };
+            var dialog = new SelectBluetoothDeviceDialog();
             var result = dialog.ShowDialog();
             if (result != System.Windows.Forms.DialogResult.OK)
             {
@@ -143,19 +143,15 @@ namespace BTConnect2
             {
                 if (m_strm.CanRead && m_strm.DataAvailable)
                 {
-                    int bytesRead = 0;
-                    string result = string.Empty;
                     char[] buffer = new char[128];
 
                     // Only runs when DataAvailable is true, so this read does not wait for a full
                     // buffer.
-                    bytesRead = strmRdr.Read(buffer, 0, buffer.Length);
-                    
-                    result = new string(buffer, 0, bytesRead);
+                    int bytesRead = strmRdr.Read(buffer, 0, buffer.Length);
 
                     m_strm.Flush();
 
-                    data = result.ToString();
+                    data = new string(buffer, 0, bytesRead);
                     return bytesRead;
                 }
 
